@@ -569,7 +569,7 @@ public class GameManager : SingletonMono<GameManager>
             return;
         }
 
-        AssetDownloader.Instance.DownloadAndCacheAsset(configs.levelDataURL, VersionsData.store,
+        AssetDownloader.Instance.DownloadAndCacheAsset(url, VersionsData.store,
           (float progress) =>
           {
           },
@@ -580,17 +580,13 @@ public class GameManager : SingletonMono<GameManager>
           (downloadedData) =>
           {
               this.Print("Successfully download map data");
-              String csv = downloadedData.text;              StoreDataModel parsedData = ParseStoreData(csv);
-              if (parsedData == null)
+              String csv = downloadedData.text;              MapData parsedData = new MapData { data = ParseMapData(csv) };
+              if (parsedData.data == null)
               {
-                  onError("Could not de-serialize game data downloaded from server");
+                  onError("Could not de-serialize map data downloaded from server");
                   return;
               }
-              storeData = parsedData;
-              storeData.version = VersionsData.store;
-              SaveStoreData();
-              this.Print("New game store data loaded, version: " + parsedData.version);
-              onComplete(mapData);
+              onComplete(parsedData);
           },
           timeout: 15
         );

@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class MapData
+{
+    public List<FloorData> data = new List<FloorData>();
+}
