@@ -21,7 +21,7 @@ public class AssetDownloader : SingletonMono<AssetDownloader>
     /// </summary>
     public int GetAssetVersion(string url)
     {
-        return PlayerPrefs.GetInt("AssetVersion_" + Hash(url), -1);
+        return PlayerPrefs.GetInt(VersionKey(url), -1);
     }
 
     public void DownloadAsset(string url, Action<float> onProgress, Action<string> onError, Action<WWW> onComplete, float timeout)
@@ -43,7 +43,7 @@ public class AssetDownloader : SingletonMono<AssetDownloader>
         DownloadAsset(url, onProgress, onError, (WWW downloaded) =>
         {
             File.WriteAllBytes(cachePath, downloaded.bytes);
-            PlayerPrefs.SetInt("AssetVersion_" + Hash(url), version);
+            PlayerPrefs.SetInt(VersionKey(url), version);
             onComplete(downloaded);
         }, timeout);
     }
@@ -70,6 +70,11 @@ public class AssetDownloader : SingletonMono<AssetDownloader>
         {
             onComplete(www);
         }
+    }
+
+    private static string VersionKey(string url)
+    {
+        return "AssetVersion_" + Hash(url);
     }
 
     private static string Hash(string url)
