@@ -43,8 +43,9 @@ public static class FileUtilities
             return null;
         }
         T result = null;
-        fsData data = fsJsonParser.Parse(Encoding.UTF8.GetString(Xor(File.ReadAllBytes(path), key)));
-        return JSONSerializer.TryDeserialize<T>(data, ref result).Failed ? null : result;
+        fsData data;
+        return fsJsonParser.Parse(Encoding.UTF8.GetString(Xor(File.ReadAllBytes(path), key)), out data).Failed
+            || JSONSerializer.TryDeserialize<T>(data, ref result).Failed ? null : result;
     }
 
     private static byte[] Xor(byte[] bytes, string key)

@@ -1,6 +1,7 @@
 using FullSerializer;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -305,11 +306,11 @@ public class GameManager : SingletonMono<GameManager>
           {
               this.Print("Successfully download game versions from the internet");
               String str = downloadedData.text;
-              fsData data = fsJsonParser.Parse(str);
+              fsData data;
 
               GameVersionModel parsedVersionData = null;
               // Invalid JSON or a null result keeps the current versions and saves nothing.
-              if (FileUtilities.JSONSerializer.TryDeserialize<GameVersionModel>(data, ref parsedVersionData).Failed || parsedVersionData == null)
+              if (fsJsonParser.Parse(str, out data).Failed || FileUtilities.JSONSerializer.TryDeserialize<GameVersionModel>(data, ref parsedVersionData).Failed || parsedVersionData == null)
               {
                   this.Print("Failed to download game version data from the Internet, using local game version");
                   if (!isFirstTime)
@@ -369,12 +370,14 @@ public class GameManager : SingletonMono<GameManager>
                 activeSong = 1
             };
         }
+#if UNITY_EDITOR
     MapData maps = new MapData();        maps.data.Add(new FloorData
         {
             shape = Shapes.Square,
             angle = 180,
             effect = Effects.None,
         });        FileUtilities.SerializeObjectToFile<MapData>(maps, "E:/Source/justonetap/DownloadedData/" + GAME_DATA_FILE);
+#endif
     }
 
     /// <summary>
@@ -453,10 +456,10 @@ public class GameManager : SingletonMono<GameManager>
               this.Print("Successfully download game config");
               String str = downloadedData.text;
 
-              fsData data = fsJsonParser.Parse(str);
+              fsData data;
 
               GameConfigModel parsedData = null;
-              if (FileUtilities.JSONSerializer.TryDeserialize<GameConfigModel>(data, ref parsedData).Failed || parsedData == null)
+              if (fsJsonParser.Parse(str, out data).Failed || FileUtilities.JSONSerializer.TryDeserialize<GameConfigModel>(data, ref parsedData).Failed || parsedData == null)
               {
                   this.Print("Failed to download game data from the Internet, using local game config");
                   Helpers.Callback(onComplete);
@@ -681,8 +684,8 @@ public class GameManager : SingletonMono<GameManager>
             }
 
             // Rows whose field count differs from the header are skipped. A missing column or an
-            // unparsable number in a kept row throws. Numbers use the current culture's format,
-            // and the mapURL column fills dataURL.
+            // unparsable number in a kept row throws. Decimals use a dot whatever the device's
+            // culture, and the mapURL column fills dataURL.
             if (content.Count == columnName.Count)
             {
                 LevelDataModel track = new LevelDataModel
@@ -691,10 +694,10 @@ public class GameManager : SingletonMono<GameManager>
                     name = content[columnName["name"]],
                     songURL = content[columnName["songURL"]],
                     dataURL = content[columnName["mapURL"]],
-                    bpm = float.Parse(content[columnName["bpm"]]),
-                    dpb = float.Parse(content[columnName["dpb"]]),
-                    multiplier = float.Parse(content[columnName["multiplier"]]),
-                    volume = float.Parse(content[columnName["volume"]]),
+                    bpm = float.Parse(content[columnName["bpm"]], CultureInfo.InvariantCulture),
+                    dpb = float.Parse(content[columnName["dpb"]], CultureInfo.InvariantCulture),
+                    multiplier = float.Parse(content[columnName["multiplier"]], CultureInfo.InvariantCulture),
+                    volume = float.Parse(content[columnName["volume"]], CultureInfo.InvariantCulture),
                     author = content[columnName["author"]],
                     fileVersion = int.Parse(content[columnName["fileVersion"]]),
                     isBuiltin = int.Parse(content[columnName["isBuiltin"]]),
@@ -745,7 +748,7 @@ public class GameManager : SingletonMono<GameManager>
                 floor.effect = (Effects)Enum.Parse(typeof(Effects), content[columnName["item"]]);
                 // A failed TryParse leaves 0 in the out field, so the fallback to 1 is needed for
                 // speed. The fallback of 0 for side matches what TryParse already leaves.
-                floor.speed = !float.TryParse(content[columnName["speed"]], out floor.speed) ? 1 : floor.speed;
+                floor.speed = !float.TryParse(content[columnName["speed"]], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out floor.speed) ? 1 : floor.speed;
                 map.Add(floor);
             }
         });

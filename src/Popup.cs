@@ -8,6 +8,7 @@ public abstract class Popup : MonoBehaviour
     public bool Active { get { return active; } set { SetActive(value); } }
     protected void SetActive(bool a)
     {
+        active = a;
         this.gameObject.SetActive(a);
     }
 
@@ -46,6 +47,7 @@ public abstract class Popup : MonoBehaviour
     {
         // Alpha is zeroed before activation so the popup never shows a frame at full opacity.
         CanvasRenderer.SetAlpha(0f);
+        this.active = true;
         CanvasRenderer.gameObject.SetActive(true);
         StartCoroutine(lazyFading(CanvasRenderer));
     }

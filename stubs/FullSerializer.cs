@@ -27,16 +27,18 @@ namespace FullSerializer
 
     public static class fsJsonParser
     {
-        /// <summary>Text that is not JSON gives data that every deserialization fails on.</summary>
-        public static fsData Parse(string input)
+        /// <summary>Text that is not JSON fails, with no data.</summary>
+        public static fsResult Parse(string input, out fsData data)
         {
             try
             {
-                return new fsData(JToken.Parse(input));
+                data = new fsData(JToken.Parse(input));
+                return new fsResult();
             }
             catch (Exception)
             {
-                return new fsData(null);
+                data = null;
+                return new fsResult { Failed = true };
             }
         }
     }

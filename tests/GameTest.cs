@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using UnityEngine;
@@ -18,6 +19,7 @@ public abstract class GameTest : IDisposable
     protected static readonly string Server = Path.Combine(AppContext.BaseDirectory, "../../../../stubs/server/");
     protected readonly string save = Directory.CreateTempSubdirectory().FullName;
     protected readonly StringWriter log = new StringWriter();
+    private readonly CultureInfo culture = CultureInfo.CurrentCulture;
     protected Dictionary<string, GameObject> scene;
 
     protected GameTest()
@@ -32,6 +34,7 @@ public abstract class GameTest : IDisposable
     public void Dispose()
     {
         PlayerLoop.DestroyAll();
+        CultureInfo.CurrentCulture = culture;
     }
 
     protected GameManager Game => GameManager.getInstance();

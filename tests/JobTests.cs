@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using Assets.SimpleAndroidNotifications;
 using UnityEngine;
@@ -13,6 +14,7 @@ public class JobTests : GameTest
     [Fact]
     public void StartEntersLevelsWithTheBuiltinCatalogue()
     {
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         Launch();
         Assert.Equal(Bootstrap.State.Levels, Bootstrap.StateMachine.Current);
         Assert.True(scene["Levels"].activeSelf);
@@ -20,6 +22,7 @@ public class JobTests : GameTest
         Assert.True(Game.initialized);
         Assert.Equal(new[] { 1, 2, 3 }, Game.StoreData.levels.ConvertAll(l => l.ID));
         Assert.Equal("maps/level1", Game.StoreData.levels[0].dataURL);
+        Assert.Equal(1.2f, Game.StoreData.levels[1].multiplier);
 
         Launch();
         Assert.False(Game.isFirstTime);
@@ -165,6 +168,7 @@ public class JobTests : GameTest
     [Fact]
     public void MapsLoadFromResourcesAndDownloads()
     {
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         Launch();
         string text = null;
         Game.LoadBuiltinMap("maps/level1", Assert.Fail, t => text = t);
@@ -175,6 +179,7 @@ public class JobTests : GameTest
         Game.GetMapData(Write("map.csv", text).AbsoluteUri, m => map = m, Assert.Fail);
         Until(() => map != null);
         Assert.Equal(new[] { 0, 90, 180, 270 }, map.data.ConvertAll(f => f.angle));
+        Assert.Equal(1.5f, map.data[2].speed);
         Assert.Equal(3, Game.StoreData.levels.Count);
 
         string error = null;
@@ -198,6 +203,7 @@ public class JobTests : GameTest
         Launch();
         Game.LoadGameDataFromLocal();
         Assert.Equal(1, Game.GameData.activeSong);
+        Assert.DoesNotContain("Could not save", log.ToString());
     }
 
     [Fact]
