@@ -39,15 +39,15 @@ public class GameConfig : SingletonMono<GameConfig>
         Dictionary<string, object> defaults =
                 new Dictionary<string, object>
                 {
-                    {"MaxEnergy", (int)20},
-                    {"NumEnergyGetFromAds", (int)10},
-                    {"HappyHourIntervalTime", (int)28800},
-                    {"HappyHourTime", (int)900},
-                    {"BonusLifeIntervalTime", (int)60},
-                    {"FS_Interval", (int)60},
-                    {"FS_Interval_Max", (int)180},
-                    {"FS_Interval_Step", (int)20},
-                    {"ContinueTime", (int)2},
+                    {"MaxEnergy", 20},
+                    {"NumEnergyGetFromAds", 10},
+                    {"HappyHourIntervalTime", 28800},
+                    {"HappyHourTime", 900},
+                    {"BonusLifeIntervalTime", 60},
+                    {"FS_Interval", 60},
+                    {"FS_Interval_Max", 180},
+                    {"FS_Interval_Step", 20},
+                    {"ContinueTime", 2},
                 };
 
         Firebase.RemoteConfig.FirebaseRemoteConfig.SetDefaults(defaults);
