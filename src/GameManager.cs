@@ -611,9 +611,9 @@ public class GameManager : SingletonMono<GameManager>
 
     public void LoadBuiltinSound(string fileName, Action<string> onError, Action<AudioClip> onComplete)
     {
-        var map = Resources.Load<AudioClip>(fileName);
-        if (map != null)
-            onComplete(map);
+        var clip = Resources.Load<AudioClip>(fileName);
+        if (clip != null)
+            onComplete(clip);
         else
         {
             onError("Load sound is failed");
@@ -886,8 +886,8 @@ public class GameManager : SingletonMono<GameManager>
         var dif = s.TotalSeconds;
         if (dif > SingletonMono<GameConfig>.Instance.BonusLifeIntervalTime && PlayerData.energy < SingletonMono<GameConfig>.Instance.MaxEnergy)
         {
-            var spam = (int)(dif / SingletonMono<GameConfig>.Instance.BonusLifeIntervalTime);
-            PlayerData.energy += spam;
+            var earnedLives = (int)(dif / SingletonMono<GameConfig>.Instance.BonusLifeIntervalTime);
+            PlayerData.energy += earnedLives;
             if (PlayerData.energy > SingletonMono<GameConfig>.Instance.MaxEnergy)
             {
                 PlayerData.energy = SingletonMono<GameConfig>.Instance.MaxEnergy;
@@ -895,7 +895,7 @@ public class GameManager : SingletonMono<GameManager>
             // Advances by whole intervals only, so the partial interval carries over. The count
             // includes any lives the cap discarded.
             PlayerData.lastReceiveLifeTime = PlayerData.lastReceiveLifeTime.
-                AddSeconds(spam * SingletonMono<GameConfig>.Instance.BonusLifeIntervalTime);
+                AddSeconds(earnedLives * SingletonMono<GameConfig>.Instance.BonusLifeIntervalTime);
         }
         // Milliseconds until the next interval ends. This goes negative when nothing was credited,
         // e.g. at full energy, and FixedUpdate then calls this method again on the next step.
